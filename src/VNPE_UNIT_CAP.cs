@@ -3,7 +3,7 @@
 /// tested with AND. For example, LIVE | PTZ = 0x21. The underlying type must stay long because
 /// members reach bit 53.
 /// </summary>
-internal enum VNPE_UNIT_CAP : long
+public enum UNIT_CAP : long
 {
     /// <summary>
     /// Zero has no bits set, so (mask &amp; CAP_UNIT_NONE) is always zero. Compare the whole mask

@@ -320,6 +320,11 @@ namespace DllMstrClientMan
             return SystemConstant.NO_ERROR;
         }
 
+        public override int OnResponse(RequestObj ResObj)
+        {
+            return 0;
+        }
+
         public override int OnMedia(MediaObj MedObj)
         {
             return SystemConstant.NO_ERROR;

@@ -1,0 +1,6 @@
+namespace DllMstrClientMan
+{
+    partial class RequestManager
+    {
+    }
+}
