@@ -85,6 +85,7 @@ namespace CommonLib
     public enum SUB_REQ_TYPE
     {
         INVALID,
+        LOGIN,
         CFG_DEVICE_SAVE_REBOOT,
         CFG_DEVICE_CHECK,
         PROV_SIGN_UP,
@@ -626,6 +627,7 @@ namespace CommonLib
     public enum NIW_MSG_TYPE_ID
     {
         NIW_WXML_SCHEDULE_LINE,
+        NIW_WXML_ID_RECORDINFO,
         NIW_WXML_ID_DEVICE_SP,
         NIW_WXML_ID_VENDOR,
         NIW_WXML_ID_DISKINFO,

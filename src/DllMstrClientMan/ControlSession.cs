@@ -307,6 +307,7 @@ namespace DllMstrClientMan
                 reqObj, 
                 base.nSessID);
 
+            SetDeviceID(aResponseMessage);
             // Request to Send
             SendPacket packet = new SendPacket(
                 base.Client,
@@ -320,6 +321,12 @@ namespace DllMstrClientMan
             //============================================================
             PrintDebugLogOnResponse(
                 reqObj);
+
+            // A login that succeeded tells the system manager which sessions are now connected.
+            if (reqObj.m_nCommand == REQ_TYPE.CONTROL_AUTH && reqObj.m_nSubCommand == SUB_REQ_TYPE.LOGIN && reqObj.m_nResCode == RES_CODE.NO_ERROR)
+            {
+                RequestClientLoginSessionToSysMan(reqObj);
+            }
         }
 
         /// <summary>

@@ -320,9 +320,22 @@ namespace DllMstrClientMan
             return SystemConstant.NO_ERROR;
         }
 
+        /// <summary>
+        /// A later answer goes to the control session that asked, or to the pipe when no session
+        /// has that id (requests from the pipe carry session id 0).
+        /// </summary>
         public override int OnResponse(RequestObj ResObj)
         {
-            return 0;
+            ControlSession session = GetSession(ResObj.m_lSessionID) as ControlSession;
+            if (session != null)
+            {
+                session.OnResponse(ResObj);
+            }
+            else
+            {
+                m_ControlsessionPipe.OnResponse(ResObj);
+            }
+            return SystemConstant.NO_ERROR;
         }
 
         public override int OnMedia(MediaObj MedObj)
