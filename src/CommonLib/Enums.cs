@@ -96,6 +96,7 @@ namespace CommonLib
     public enum RES_CODE
     {
         NO_ERROR,
+        ERR_LOGIN_FAIL,
         ERR_ALREADY_LOGINED,
         PROCESSING,
         FILE_NOT_FOUND,

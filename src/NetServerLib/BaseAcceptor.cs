@@ -67,6 +67,7 @@ namespace NetServerLib
             if (m_nPtclType == PROTOCOL_TYPE.TCPS && m_SslCertificate == null)
                 m_SslCertificate = new X509Certificate2(m_strSslCertPath, m_strSslCertPassword);
             TcpListener listener = new TcpListener(m_ListenAddress, m_nPort);
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             m_Listener = listener;
             Thread thread = new Thread(() => AcceptProc(listener));
