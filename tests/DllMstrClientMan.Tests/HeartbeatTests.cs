@@ -1,0 +1,84 @@
+using System.Diagnostics;
+using System.IO;
+using CommonLib;
+using Xunit;
+
+namespace DllMstrClientMan.Tests
+{
+    [Collection("Host")]
+    public class HeartbeatTests
+    {
+        private HostFixture m_Host;
+
+        public HeartbeatTests(HostFixture host)
+        {
+            m_Host = host;
+        }
+
+        private RequestObj WaitForLogout(uint nSessID, int nTimeout)
+        {
+            return m_Host.m_SysMan.WaitForRecord(r => r.m_nCommand == REQ_TYPE.LOGOUT_CLIENT && r.m_lSessionID == nSessID, nTimeout);
+        }
+
+        [Fact]
+        public void HeartbeatIsAnswered()
+        {
+            using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+            {
+                client.Send(ControlClient.HEARTBEAT, 0, 0, 3, null);
+                Assert.Equal(ControlClient.HEARTBEAT, client.Receive().m_nType);
+            }
+        }
+
+        [Fact]
+        public void ClosedClientIsLoggedOutAtOnce()
+        {
+            uint nSessID;
+            using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+            {
+                nSessID = client.Login("admin", "secret").m_nSessID;
+            }
+            Assert.NotNull(WaitForLogout(nSessID, 5000));
+        }
+
+        /// <summary>
+        /// HeartBeat=3 is raised to 6 periods: the silent client outlives 3 periods and is
+        /// dropped after 6.
+        /// </summary>
+        [Fact]
+        public void SilentClientIsDroppedAfterTheWindow()
+        {
+            using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+            {
+                Stopwatch watch = Stopwatch.StartNew();
+                uint nSessID = client.Login("admin", "secret").m_nSessID;
+
+                Assert.Null(WaitForLogout(nSessID, 45000));
+                client.m_Client.ReceiveTimeout = 40000;
+                Assert.Null(client.Receive());
+                Assert.InRange(watch.ElapsedMilliseconds, 60000, 80000);
+                Assert.NotNull(WaitForLogout(nSessID, 5000));
+            }
+        }
+
+        [Fact]
+        public void NonNumericHeartBeatSettingFailsTheSession()
+        {
+            string strPath = Path.Combine(HostFixture.Folder, "MSInfo.ini");
+            string strSettings = File.ReadAllText(strPath);
+            File.WriteAllText(strPath, strSettings.Replace("HeartBeat=3", "HeartBeat=ten"));
+            try
+            {
+                using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+                {
+                    client.Send(ControlClient.HEARTBEAT, 0, 0, 1, null);
+                    Assert.Null(client.Receive());
+                }
+            }
+            finally
+            {
+                File.WriteAllText(strPath, strSettings);
+            }
+        }
+    }
+}
