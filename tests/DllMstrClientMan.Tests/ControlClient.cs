@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
 using System.Text;
 using System.Xml.Linq;
 using CommonLib;
@@ -36,11 +38,17 @@ namespace DllMstrClientMan.Tests
         public TcpClient m_Client;
         public Stream m_Stream;
 
-        public ControlClient(int nPort)
+        public ControlClient(int nPort, bool bSsl = false)
         {
             m_Client = new TcpClient("127.0.0.1", nPort);
             m_Client.ReceiveTimeout = 15000;
             m_Stream = m_Client.GetStream();
+            if (bSsl)
+            {
+                SslStream stream = new SslStream(m_Stream, false, (sender, certificate, chain, errors) => true);
+                stream.AuthenticateAsClient("127.0.0.1", null, SslProtocols.Tls12, false);
+                m_Stream = stream;
+            }
         }
 
         public void Send(ushort nType, ushort nCommand, ushort nSubCommand, uint nSeqID, string strBody)

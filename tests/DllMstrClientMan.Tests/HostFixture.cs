@@ -19,14 +19,18 @@ namespace DllMstrClientMan.Tests
         public SystemManStub m_SysMan;
         public MstrClientMan m_Man;
         public int m_nControlPort = FreePort();
+        public int m_nSslPort = FreePort();
 
         public HostFixture()
         {
-            File.WriteAllText(Path.Combine(Folder, "MSInfo.ini"), "[Common]\nHeartBeat=3\nSSLEnable=N\n");
-            File.WriteAllText(Path.Combine(Folder, "ClientInfo.ini"), "[MediaGateway]\nOID=\n");
+            // SSL is on from the start: its certificate, whose password is the media gateway OID.
+            File.WriteAllText(Path.Combine(Folder, "MSInfo.ini"), "[Common]\nHeartBeat=3\nSSLEnable=Y\n");
+            File.WriteAllText(Path.Combine(Folder, "ClientInfo.ini"), "[MediaGateway]\nOID=MGOID-1\n");
+            File.Copy(Path.Combine(Folder, "Certs", "master1.pfx"), Path.Combine(Folder, "MasterSSL.pfx"), true);
+            File.Delete(Path.Combine(Folder, "NewMasterSSL.pfx"));
             string strSettings = Path.Combine(Folder, "SystemMan.ini");
             File.WriteAllText(strSettings, string.Format("[Master]\nControlPort={0}\nSSLControlPort={1}\nMAC=02:00:00:00:00:01\nIP=127.0.0.1\n[Users]\nadmin=secret\n",
-                m_nControlPort, FreePort()));
+                m_nControlPort, m_nSslPort));
 
             m_SysMan = new SystemManStub(strSettings);
             m_Man = MstrClientMan.GetInstance();
