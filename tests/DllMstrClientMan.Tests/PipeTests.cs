@@ -15,19 +15,19 @@ namespace DllMstrClientMan.Tests
     public class PipeTests
     {
         private static BlockingCollection<byte[]> s_Received = new BlockingCollection<byte[]>();
-        private static NiwPipe s_ServiceManager = Listen();
+        private static NiwPipe s_ServiceManager;
         private HostFixture m_Host;
+
+        // Listens before the first test runs, not at the first use of a static field.
+        static PipeTests()
+        {
+            s_ServiceManager = new NiwPipe("ServiceManager", false, 1);
+            s_ServiceManager.OnReceive += array => s_Received.Add(array);
+        }
 
         public PipeTests(HostFixture host)
         {
             m_Host = host;
-        }
-
-        private static NiwPipe Listen()
-        {
-            NiwPipe pipe = new NiwPipe("ServiceManager", false, 1);
-            pipe.OnReceive += array => s_Received.Add(array);
-            return pipe;
         }
 
         private static XElement Next()
