@@ -62,6 +62,19 @@ namespace DllMstrClientMan.Tests
             return nPort;
         }
 
+        public static bool CanConnect(int nPort)
+        {
+            try
+            {
+                using (new TcpClient("127.0.0.1", nPort))
+                    return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
         public void Dispose()
         {
             m_Man.StopService();

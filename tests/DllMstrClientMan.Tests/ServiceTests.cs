@@ -14,26 +14,14 @@ namespace DllMstrClientMan.Tests
             m_Host = host;
         }
 
-        private bool CanConnect()
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", m_Host.m_nControlPort))
-                    return true;
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
-        }
 
         [Fact]
         public void StartPauseContinueStop()
         {
-            Assert.True(CanConnect());
+            Assert.True(HostFixture.CanConnect(m_Host.m_nControlPort));
 
             m_Host.m_Man.PauseService();
-            Assert.False(CanConnect());
+            Assert.False(HostFixture.CanConnect(m_Host.m_nControlPort));
 
             m_Host.m_Man.ContinueService();
             using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
@@ -42,12 +30,12 @@ namespace DllMstrClientMan.Tests
 
                 m_Host.m_Man.StopService();
                 Assert.Null(client.Receive());
-                Assert.False(CanConnect());
+                Assert.False(HostFixture.CanConnect(m_Host.m_nControlPort));
                 // A second stop does nothing.
                 m_Host.m_Man.StopService();
             }
             m_Host.Start();
-            Assert.True(CanConnect());
+            Assert.True(HostFixture.CanConnect(m_Host.m_nControlPort));
         }
     }
 }

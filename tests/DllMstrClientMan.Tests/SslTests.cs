@@ -19,18 +19,6 @@ namespace DllMstrClientMan.Tests
             m_Host = host;
         }
 
-        private static bool CanConnect(int nPort)
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", nPort))
-                    return true;
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
-        }
 
         private static string ServerName(ControlClient client)
         {
@@ -59,8 +47,8 @@ namespace DllMstrClientMan.Tests
             m_Host.m_SysMan.m_Master.m_NetworkInfo.m_nMasterControlPort = m_Host.m_nControlPort;
             m_Host.RaiseEvent(EVENT_TYPE.EVT_NFY_PORT_CHANGE, SUB_EVENT_TYPE.NONE, 0);
 
-            Assert.False(CanConnect(nOldPort));
-            Assert.True(CanConnect(m_Host.m_nControlPort));
+            Assert.False(HostFixture.CanConnect(nOldPort));
+            Assert.True(HostFixture.CanConnect(m_Host.m_nControlPort));
             Assert.False(File.Exists(MSInfoManager.NewSSLCertPath));
             Assert.Equal(File.ReadAllBytes(Path.Combine(HostFixture.Folder, "Certs", "master2.pfx")), File.ReadAllBytes(MSInfoManager.SSLCertPath));
             using (ControlClient client = new ControlClient(m_Host.m_nSslPort, true))
@@ -69,8 +57,8 @@ namespace DllMstrClientMan.Tests
             }
 
             m_Host.RaiseEvent(EVENT_TYPE.EVT_SYS_SSL_CHANGE, SUB_EVENT_TYPE.NONE, 0);
-            Assert.False(CanConnect(m_Host.m_nSslPort));
-            Assert.True(CanConnect(m_Host.m_nControlPort));
+            Assert.False(HostFixture.CanConnect(m_Host.m_nSslPort));
+            Assert.True(HostFixture.CanConnect(m_Host.m_nControlPort));
             Assert.Equal("N", MSInfoManager.IniReadValue(MSInfoManager.CommonSession, "SSLEnable"));
 
             // As after a restart of the host with SSL on, but with another media gateway.
@@ -81,7 +69,7 @@ namespace DllMstrClientMan.Tests
             try
             {
                 m_Host.RaiseEvent(EVENT_TYPE.EVT_NFY_PORT_CHANGE, SUB_EVENT_TYPE.NONE, 0);
-                Assert.False(CanConnect(m_Host.m_nSslPort));
+                Assert.False(HostFixture.CanConnect(m_Host.m_nSslPort));
                 Assert.Equal("N", MSInfoManager.IniReadValue(MSInfoManager.CommonSession, "SSLEnable"));
             }
             finally
