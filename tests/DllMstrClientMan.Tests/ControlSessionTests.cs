@@ -73,5 +73,15 @@ namespace DllMstrClientMan.Tests
                 Assert.Equal("", packet.m_strBody);
             }
         }
+
+        [Fact]
+        public void BadMagicClosesTheConnection()
+        {
+            using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+            {
+                client.m_Stream.Write(new byte[44], 0, 44);
+                Assert.Null(client.Receive());
+            }
+        }
     }
 }

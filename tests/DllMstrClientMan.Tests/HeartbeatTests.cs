@@ -42,22 +42,28 @@ namespace DllMstrClientMan.Tests
         }
 
         /// <summary>
-        /// HeartBeat=3 is raised to 6 periods: the silent client outlives 3 periods and is
-        /// dropped after 6.
+        /// HeartBeat=3 is raised to 6 periods: the silent client is dropped after 6 periods, the
+        /// one that sends heartbeats stays.
         /// </summary>
         [Fact]
         public void SilentClientIsDroppedAfterTheWindow()
         {
-            using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+            using (ControlClient silent = new ControlClient(m_Host.m_nControlPort))
+            using (ControlClient talking = new ControlClient(m_Host.m_nControlPort))
             {
                 Stopwatch watch = Stopwatch.StartNew();
-                uint nSessID = client.Login("admin", "secret").m_nSessID;
+                uint nSessID = silent.Login("admin", "secret").m_nSessID;
+                talking.Login("admin", "secret");
 
-                Assert.Null(WaitForLogout(nSessID, 45000));
-                client.m_Client.ReceiveTimeout = 40000;
-                Assert.Null(client.Receive());
+                while (WaitForLogout(nSessID, 10000) == null && watch.ElapsedMilliseconds < 90000)
+                {
+                    talking.Send(ControlClient.HEARTBEAT, 0, 0, 0, null);
+                    Assert.Equal(ControlClient.HEARTBEAT, talking.Receive().m_nType);
+                }
                 Assert.InRange(watch.ElapsedMilliseconds, 60000, 80000);
-                Assert.NotNull(WaitForLogout(nSessID, 5000));
+                Assert.Null(silent.Receive());
+                talking.Send(ControlClient.HEARTBEAT, 0, 0, 0, null);
+                Assert.Equal(ControlClient.HEARTBEAT, talking.Receive().m_nType);
             }
         }
 
