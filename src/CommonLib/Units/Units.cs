@@ -40,22 +40,12 @@ namespace CommonLib.Units
         public uint[] m_arrActivatedCamUID = new uint[Defines.MAX_CAMERA_TOTAL];
         public uint[] m_arrActivatedCamBitrate = new uint[Defines.MAX_CAMERA_TOTAL];
         public uint[] m_arrActivatedCamRecHour = new uint[Defines.MAX_CAMERA_TOTAL];
-
-        public StorageServer()
-        {
-            m_nType = UNIT_TYPE.NIV_STORAGE_SERVER;
-        }
     }
 
     public class MasterServer : Server
     {
         public string m_strClientOID = "";
         public bool m_bClientConnect;
-
-        public MasterServer()
-        {
-            m_nType = UNIT_TYPE.NIV_MASTER_SERVER;
-        }
     }
 
     public class Video : Unit
@@ -118,11 +108,6 @@ namespace CommonLib.Units
         public int m_nTalkChannel;
         public int m_nTalkFrameSize;
         public uint m_nScheduleRemoteBackupUID;
-
-        public Camera()
-        {
-            m_nType = UNIT_TYPE.NIV_CAMERA;
-        }
     }
 
     /// <summary>
@@ -249,11 +234,6 @@ namespace CommonLib.Units
         public int m_nMaxCamera;
         public List<string> m_lstMACAddress = new List<string>();
         public List<uint> m_lstAuthCameraUID = new List<uint>();
-
-        public User()
-        {
-            m_nType = UNIT_TYPE.NIV_USER;
-        }
     }
 
     public class ArchivingSchedule : Unit
