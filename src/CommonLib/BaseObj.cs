@@ -13,7 +13,6 @@ namespace CommonLib
     /// </summary>
     public class BaseObj
     {
-        public BASE_OBJ_TYPE m_nObjType;
         public uint m_lSessionID;
         public uint m_nSeqID;
         public int m_nParam;
@@ -37,10 +36,9 @@ namespace CommonLib
 
         public RequestObj()
         {
-            m_nObjType = BASE_OBJ_TYPE.REQUEST;
         }
 
-        public RequestObj(REQ_TYPE nCommand, SUB_REQ_TYPE nSubCommand) : this()
+        public RequestObj(REQ_TYPE nCommand, SUB_REQ_TYPE nSubCommand)
         {
             m_nCommand = nCommand;
             m_nSubCommand = nSubCommand;
@@ -57,12 +55,6 @@ namespace CommonLib
         public EVENT_TYPE m_nCommand;
         public SUB_EVENT_TYPE m_nSubCommand;
         public DateTime m_tEvent = DateTime.Now;
-
-        public EventObj()
-        {
-            m_nObjType = BASE_OBJ_TYPE.EVENT;
-        }
-
     }
 
     public class MediaObj : BaseObj
