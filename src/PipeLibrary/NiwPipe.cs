@@ -43,15 +43,21 @@ namespace PipeLibrary
             {
                 try
                 {
+                    // The instance stays for the next writer, so one that connects while the last
+                    // one is closing is not lost.
                     using (NamedPipeServerStream server = new NamedPipeServerStream(m_strPipeName, m_nDirection, m_nMaxInstances))
                     {
-                        server.WaitForConnection();
-                        byte[] aMessage;
-                        while ((aMessage = ReadMessage(server)) != null)
+                        while (true)
                         {
-                            ReceiveHandler handler = OnReceive;
-                            if (handler != null)
-                                handler(aMessage);
+                            server.WaitForConnection();
+                            byte[] aMessage;
+                            while ((aMessage = ReadMessage(server)) != null)
+                            {
+                                ReceiveHandler handler = OnReceive;
+                                if (handler != null)
+                                    handler(aMessage);
+                            }
+                            server.Disconnect();
                         }
                     }
                 }

@@ -37,15 +37,25 @@ namespace DllMstrClientMan.Tests
             return XElement.Parse(Encoding.UTF8.GetString(aMessage));
         }
 
-        [Fact]
-        public void RequestIsAnsweredWithItsResponse()
+        private static void Request(REQ_TYPE nCommand)
         {
-            NiwPipe.Send("Master", Encoding.UTF8.GetBytes(string.Format("<REQUEST command=\"{0}\" subcommand=\"0\" param=\"0\"/>", (int)REQ_TYPE.WXML_GET_NETWORK)));
+            NiwPipe.Send("Master", Encoding.UTF8.GetBytes(string.Format("<REQUEST command=\"{0}\" subcommand=\"0\" param=\"0\"/>", (int)nCommand)));
+        }
+
+        /// <summary>
+        /// Two requests back to back: each message is taken, however fast the next one comes.
+        /// </summary>
+        [Fact]
+        public void RequestsAreAnsweredWithTheirResponses()
+        {
+            Request(REQ_TYPE.WXML_GET_NETWORK);
+            Request(REQ_TYPE.WXML_GET_NTP);
 
             XElement response = Next();
             Assert.Equal("RESPONSE", response.Name.LocalName);
             Assert.Equal(((int)REQ_TYPE.WXML_GET_NETWORK).ToString(), (string)response.Attribute("command"));
             Assert.Equal(m_Host.m_nControlPort.ToString(), (string)response.Element("STORAGENETWORK").Attribute("master_control_port"));
+            Assert.NotNull(Next().Element("NTPINFO"));
         }
 
         [Fact]
