@@ -190,7 +190,10 @@ namespace DllMstrClientMan
             m_bCfgImport = false;
             m_bCfgExport = false;
             // Requests still queued are discarded and never reach the system manager.
-            m_QueRecvControlObj.Clear();
+            lock (m_QueRecvControlObj)
+            {
+                m_QueRecvControlObj.Clear();
+            }
 
             StopHeartBeatTimer();
 
@@ -360,8 +363,13 @@ namespace DllMstrClientMan
                 {
                     // This Change is what keeps the check running. During import or export it
                     // rearms without checking, but the span still counts from m_lastTickCount and
-                    // is tested as soon as both flags clear.
-                    this.m_Timer.Change(DEF_NETWORK.HEARTBEAT_TIME, 0);
+                    // is tested as soon as both flags clear. StopHeartBeatTimer disposes and
+                    // clears the timer under the same lock, so a stopped timer is not rearmed.
+                    lock (this)
+                    {
+                        if (this.m_Timer != null)
+                            this.m_Timer.Change(DEF_NETWORK.HEARTBEAT_TIME, 0);
+                    }
                 }
             }
         }
@@ -387,8 +395,9 @@ namespace DllMstrClientMan
 
                     if (this.m_QueRecvControlObj.Count <= 0)
                     {
-                        Thread.Sleep(10);
+                        // The lock is let go before the sleep, so an abort there leaves it free.
                         Monitor.Exit(m_QueRecvControlObj);
+                        Thread.Sleep(10);
                         continue;
                     }
 
@@ -542,15 +551,16 @@ namespace DllMstrClientMan
         {
             try
             {
-                if (m_Timer != null)
+                lock (this)
                 {
-                    // Dispose(WaitHandle) returns without waiting; the handle is signaled only
-                    // when running callbacks finish, and nothing waits on it. A tick already in
-                    // progress can therefore still complete.
-                    WaitHandle wh = new AutoResetEvent(false);
-                    m_Timer.Dispose(wh);
-                    m_Timer = null;
-                    m_lastTickCount = 0;
+                    if (m_Timer != null)
+                    {
+                        // Dispose returns without waiting, so a tick already in progress can still
+                        // complete; it does not rearm the timer once this lock is let go.
+                        m_Timer.Dispose();
+                        m_Timer = null;
+                        m_lastTickCount = 0;
+                    }
                 }
             }
             catch (Exception e)

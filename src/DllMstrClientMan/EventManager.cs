@@ -471,10 +471,11 @@ namespace DllMstrClientMan
             if (videoGetInfo.m_lstCodecInfo.Count > 0)
             {
                 ushort nCodecIndex = videoGetInfo.m_nCurrentCodecID;
-                if (nCodecIndex > 0)
+                if (nCodecIndex > 0 && nCodecIndex <= videoGetInfo.m_lstCodecInfo.Count)
                 {
-                    // m_nCurrentCodecID is 1-based, and 0 means no codec is selected, which leaves
-                    // the 33 base. For example, codec 1 with 4 resolutions gives 4*32+33 = 161.
+                    // m_nCurrentCodecID is 1-based, and 0 or an ID past the list leaves the 33
+                    // base, as MakeVideoInfoListWXML writes no CODEC_INFO then. For example,
+                    // codec 1 with 4 resolutions gives 4*32+33 = 161.
                     nVideoInfoSize = (uint)videoGetInfo.m_lstCodecInfo[nCodecIndex - 1].m_nResolutionCount * 32 + 33;
                 }
             }

@@ -58,7 +58,7 @@ namespace DllMstrClientMan
                     else
                     {
                         // A CAMERA_ALARM_IN_UPDATE event also keeps the fixed size. Every other
-                        // case casts the unit to Units.Camera to read its alarm list.
+                        // case adds the alarm list of a camera; a master server has none.
                         if (
                             mode == BASE_OBJ_TYPE.EVENT &&
                             evtType == EVENT_TYPE.CAMERA_ALARM_IN_UPDATE
@@ -68,7 +68,7 @@ namespace DllMstrClientMan
                         else
                         {
                             // 요청하고 있는 명령이 WXML_MINI가 아니면서 event 전송메시지가 카메라의 알람인경우에 맥스카메라사이즈에 해당하는 값을 추가한다. 
-                            nLen = (uint)(((Units.Camera)unit).m_lstLinkedAlarmInUID.Count * 139 + (324 + 72));
+                            nLen = (uint)((unit is Units.Camera ? ((Units.Camera)unit).m_lstLinkedAlarmInUID.Count : 0) * 139 + (324 + 72));
                         }
                     }
                     break;
@@ -550,9 +550,9 @@ namespace DllMstrClientMan
             {
                 nCurCodecId = videoGetInfo.m_nCurrentCodecID;
 
-                // A codec ID of 0 means no current codec, so the size stays at 33. IDs are
-                // 1-based, so ID n reads list index n-1.
-                if (nCurCodecId > 0)
+                // A codec ID of 0 means no current codec, and an ID past the list has no codec
+                // entry, so the size stays at 33. IDs are 1-based, so ID n reads list index n-1.
+                if (nCurCodecId > 0 && nCurCodecId <= videoGetInfo.m_lstCodecInfo.Count)
                 {
                     nLen = (uint)((videoGetInfo.m_lstCodecInfo[(int)(nCurCodecId - 1)].m_nResolutionCount * 32) +   // resolution 객체 수
                         33);        // video_get_info 객체
@@ -874,9 +874,8 @@ namespace DllMstrClientMan
             // The buffer is sized from m_nFileSize, not from the file itself. A single Read may
             // return fewer bytes and leave the tail zeroed.
             buf = new byte[cfgExport.m_nFileSize];
-            // File.OpenRead throws when the file is missing rather than returning null, so the
-            // else branch below is not reached by a missing file.
-            FileStream fs = File.OpenRead(cfgExport.m_strFileName2);
+            // A missing file gives no stream, so the else branch sets FILE_NOT_FOUND.
+            FileStream fs = File.Exists(cfgExport.m_strFileName2) ? File.OpenRead(cfgExport.m_strFileName2) : null;
 
             if (fs != null)
             {

@@ -1,5 +1,8 @@
+using System.IO;
 using System.Linq;
 using CommonLib;
+using CommonLib.Control;
+using CommonLib.IManager;
 using Xunit;
 
 namespace DllMstrClientMan.Tests
@@ -58,6 +61,38 @@ namespace DllMstrClientMan.Tests
                 Assert.Equal(8u, basic.m_nSeqID);
                 Assert.Equal("NVR", basic.Body.Name.LocalName);
                 Assert.Equal(Defines.MAX_CAMERA_TOTAL, basic.Body.Elements("ACTIVATE_CAMERA").Count());
+            }
+        }
+
+        /// <summary>
+        /// Later answers from the system manager whose data the converters cannot write in full:
+        /// a video past its codec list, an export file that is gone.
+        /// </summary>
+        [Fact]
+        public void LaterResponsesWithIncompleteDataAreAnswered()
+        {
+            using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+            {
+                uint nSessID = client.Login("admin", "secret").m_nSessID;
+                IManInput input = m_Host.m_Man.GetInput(MAN_TYPE.MAN_SYSTEM);
+
+                RequestObj videoRes = new RequestObj(REQ_TYPE.WXML_GET, SUB_REQ_TYPE.INVALID);
+                videoRes.m_lSessionID = nSessID;
+                videoRes.m_lstData.Add(HostFixture.VideoPastItsCodecs());
+                input.OnResponse(videoRes);
+                var video = client.Receive().Body.Element("VIDEO");
+                Assert.Equal("33", (string)video.Attribute("video_info_size"));
+                Assert.Null(video.Element("VIDEO_INFO").Element("CODEC_INFO"));
+
+                RequestObj fileRes = new RequestObj(REQ_TYPE.WXML_GET_CFG_EXPORT_FILE, SUB_REQ_TYPE.INVALID);
+                fileRes.m_lSessionID = nSessID;
+                CfgExport cfgExport = new CfgExport();
+                cfgExport.m_strFileName2 = Path.Combine(HostFixture.Folder, "NoSuchExport.cfg");
+                fileRes.m_lstData.Add(cfgExport);
+                input.OnResponse(fileRes);
+                Packet file = client.Receive();
+                Assert.Equal((ushort)REQ_TYPE.WXML_GET_CFG_EXPORT_FILE, file.m_nCommand);
+                Assert.Equal(RES_CODE.FILE_NOT_FOUND, (RES_CODE)file.m_nResCode);
             }
         }
 

@@ -73,5 +73,19 @@ namespace DllMstrClientMan.Tests
                 Assert.Equal("42", (string)nvr.Element("NETWORK_INFO").Attribute("uid"));
             }
         }
+
+        [Fact]
+        public void VideoPastItsCodecListIsSentWithoutCodecInfo()
+        {
+            using (ControlClient client = new ControlClient(m_Host.m_nControlPort))
+            {
+                uint nSessID = client.Login("admin", "secret").m_nSessID;
+
+                m_Host.RaiseEvent(EVENT_TYPE.EVT_ADD_SERVER, SUB_EVENT_TYPE.NONE, nSessID, HostFixture.VideoPastItsCodecs());
+                var video = NextAfterEvent(client).Body.Element("VIDEO");
+                Assert.Equal("33", (string)video.Attribute("video_info_size"));
+                Assert.Null(video.Element("VIDEO_INFO").Element("CODEC_INFO"));
+            }
+        }
     }
 }

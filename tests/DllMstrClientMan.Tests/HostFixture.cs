@@ -3,6 +3,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using CommonLib;
+using CommonLib.Control;
+using CommonLib.Units;
 using DllMstrClientMan;
 using Stubs;
 using Xunit;
@@ -51,6 +53,17 @@ namespace DllMstrClientMan.Tests
             evtObj.m_lSessionID = nSessID;
             evtObj.m_lstData.AddRange(aData);
             m_Man.OnEvent(evtObj);
+        }
+
+        /// <summary>
+        /// A video whose current codec (2) is past its one-entry codec list.
+        /// </summary>
+        public static Video VideoPastItsCodecs()
+        {
+            Video video = new Video();
+            video.m_VideoGetInfo.m_lstCodecInfo.Add(new CodecInfo());
+            video.m_VideoGetInfo.m_nCurrentCodecID = 2;
+            return video;
         }
 
         public static int FreePort()
