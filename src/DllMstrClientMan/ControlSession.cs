@@ -135,7 +135,7 @@ namespace DllMstrClientMan
         }
 
         private void
-        dt()
+        DisposeThread()
         {
             StopThread();
         }
@@ -148,7 +148,7 @@ namespace DllMstrClientMan
         {
             if (disposing)
             {
-                dt();
+                DisposeThread();
             }
         }
 
@@ -607,10 +607,10 @@ namespace DllMstrClientMan
         }
 
         /// <summary>
-        /// LOGIN_MODE.KIN_PROV maps back to KIN_PROV_SET, matching GetClientType; any other mode
-        /// gives UNKNOWN.
+        /// LOGIN_MODE.KIN_PROV maps back to KIN_PROV_SET, matching GetClientType(byte); any other
+        /// mode gives UNKNOWN.
         /// </summary>
-        private CLIENT_TYPE GetClientType2(LOGIN_MODE mode)
+        private CLIENT_TYPE GetClientType(LOGIN_MODE mode)
         {
             switch (mode)
             {

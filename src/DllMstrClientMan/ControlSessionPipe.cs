@@ -105,11 +105,11 @@ namespace DllMstrClientMan
         }
         #endregion
         
-        public void NiwPipe_OnReceive(byte[] array)
+        public void NiwPipe_OnReceive(byte[] aMessage)
         {
             // Locks on the queue object itself.
             Monitor.Enter(m_QueReceiveObj);
-            m_QueReceiveObj.Enqueue(array);
+            m_QueReceiveObj.Enqueue(aMessage);
             Monitor.Exit(m_QueReceiveObj);
         }
     }

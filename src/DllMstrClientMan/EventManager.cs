@@ -1928,7 +1928,7 @@ namespace DllMstrClientMan
 		{
 			StorageServer st = (StorageServer)evtObj.m_lstData[0];
 			NetworkInfo network = st.m_NetworkInfo;
-			NTPInfo nTP = st.m_NTPInfo;
+			NTPInfo ntp = st.m_NTPInfo;
 			SystemCfg systemCfg = st.m_SystemCfg;
 			int i;
 			NicInfo nic2 ;
@@ -1992,9 +1992,9 @@ namespace DllMstrClientMan
 			// NTPINFO
 			xmlHelper.BeginNode("NTPINFO");
 			xmlHelper.SetAttribute("storageserver_uid", st.m_nUID);
-			xmlHelper.SetAttribute("address", nTP.m_strAddress);
-			xmlHelper.SetAttribute("use_schedule", nTP.m_nUseSchedule);
-			xmlHelper.SetAttribute("cycle_sec", nTP.m_nCycle);
+			xmlHelper.SetAttribute("address", ntp.m_strAddress);
+			xmlHelper.SetAttribute("use_schedule", ntp.m_nUseSchedule);
+			xmlHelper.SetAttribute("cycle_sec", ntp.m_nCycle);
 			xmlHelper.EndNode();
 
 			// SYSTEMSETTING

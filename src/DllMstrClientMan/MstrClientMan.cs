@@ -33,7 +33,7 @@ namespace DllMstrClientMan
         /// </summary>
         public static MstrClientMan    m_Instance = new MstrClientMan();
 
-        protected ControlSessionPipe  m_ControlsessionPipe;
+        protected ControlSessionPipe  m_ControlSessionPipe;
 
         protected int m_nMediaPort;
         protected int m_nCtrlPort;
@@ -99,17 +99,17 @@ namespace DllMstrClientMan
                     bUseSsl = false;
                 }
                 //<<--
-                IManInput AGTMsInput = new ISystemInput(this);
+                IManInput sysInput = new ISystemInput(this);
                 // This input routes requests to the system manager. RequestToSysMan finds it by
                 // MAN_SYSTEM, so without it every request returns -1.
-                m_lstInput.Add(AGTMsInput);
+                m_lstInput.Add(sysInput);
 
                 // For Control Session
                 ThreadPool.SetMinThreads(5, 5);
                 ThreadPool.SetMaxThreads(15, 15);
 
                 m_ServerMan = new NetServerMan();
-                m_ControlsessionPipe = new ControlSessionPipe();                
+                m_ControlSessionPipe = new ControlSessionPipe();                
 
                 bRet = true;
             }
@@ -128,7 +128,7 @@ namespace DllMstrClientMan
             {
                 try
                 {
-                   du();
+                   ClearInputs();
                 }
                 finally
                 {
@@ -140,7 +140,7 @@ namespace DllMstrClientMan
                 base.Dispose(false);
             }
         }
-        private void du()
+        private void ClearInputs()
         {
             // Marked busy before the lists are cleared, and the lock is held so no other holder of
             // the monitor sees a half-cleared state.
@@ -333,7 +333,7 @@ namespace DllMstrClientMan
             }
             else
             {
-                m_ControlsessionPipe.OnResponse(ResObj);
+                m_ControlSessionPipe.OnResponse(ResObj);
             }
             return SystemConstant.NO_ERROR;
         }
@@ -387,7 +387,7 @@ namespace DllMstrClientMan
             m_ServerMan.Start();
 
             // start control handler
-            ControlSessionPipe handler = m_ControlsessionPipe;
+            ControlSessionPipe handler = m_ControlSessionPipe;
             if (handler != null)
             {
                 handler.StartThread();
@@ -435,7 +435,7 @@ namespace DllMstrClientMan
                 NVRUtil.OutputDebugString(LEVEL_TYPE.OUT_INFO, this, string.Format("[Stop Service - Start]"));
                 m_nStatus = SERVICE_STATUS.SST_STOP;
                 m_ServerMan.Stop();
-                ControlSessionPipe DataReply = m_ControlsessionPipe;
+                ControlSessionPipe DataReply = m_ControlSessionPipe;
                 if (DataReply != null)
                 {
                     DataReply.StopThread();
@@ -758,7 +758,7 @@ namespace DllMstrClientMan
                     ssn.OnEvent(EvtObj);
             }
 
-            m_ControlsessionPipe.OnEvent(EvtObj);
+            m_ControlSessionPipe.OnEvent(EvtObj);
         }
 
         protected void SendEventToClient(uint sessionID, EventObj EvtObj, List<BaseSession> lstSession)

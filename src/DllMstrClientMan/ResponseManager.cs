@@ -875,7 +875,7 @@ namespace DllMstrClientMan
             // return fewer bytes and leave the tail zeroed.
             buf = new byte[cfgExport.m_nFileSize];
             // A missing file gives no stream, so the else branch sets FILE_NOT_FOUND.
-            FileStream fs = File.Exists(cfgExport.m_strFileName2) ? File.OpenRead(cfgExport.m_strFileName2) : null;
+            FileStream fs = File.Exists(cfgExport.m_strFilePath) ? File.OpenRead(cfgExport.m_strFilePath) : null;
 
             if (fs != null)
             {
@@ -883,7 +883,7 @@ namespace DllMstrClientMan
                 fs.Close();
                 // The export file is deleted once it has been read, so this call works only once
                 // per export.
-                File.Delete(cfgExport.m_strFileName2);
+                File.Delete(cfgExport.m_strFilePath);
             }
             else
             {

@@ -12,7 +12,7 @@ namespace PipeLibrary
     /// </summary>
     public class NiwPipe
     {
-        public delegate void ReceiveHandler(byte[] array);
+        public delegate void ReceiveHandler(byte[] aMessage);
 
         public event ReceiveHandler OnReceive;
 

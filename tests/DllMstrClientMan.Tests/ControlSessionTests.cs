@@ -87,7 +87,7 @@ namespace DllMstrClientMan.Tests
                 RequestObj fileRes = new RequestObj(REQ_TYPE.WXML_GET_CFG_EXPORT_FILE, SUB_REQ_TYPE.INVALID);
                 fileRes.m_lSessionID = nSessID;
                 CfgExport cfgExport = new CfgExport();
-                cfgExport.m_strFileName2 = Path.Combine(HostFixture.Folder, "NoSuchExport.cfg");
+                cfgExport.m_strFilePath = Path.Combine(HostFixture.Folder, "NoSuchExport.cfg");
                 fileRes.m_lstData.Add(cfgExport);
                 input.OnResponse(fileRes);
                 Packet file = client.Receive();

@@ -22,7 +22,7 @@ namespace DllMstrClientMan.Tests
         static PipeTests()
         {
             s_ServiceManager = new NiwPipe("ServiceManager", false, 1);
-            s_ServiceManager.OnReceive += array => s_Received.Add(array);
+            s_ServiceManager.OnReceive += aMessage => s_Received.Add(aMessage);
         }
 
         public PipeTests(HostFixture host)

@@ -176,7 +176,7 @@ namespace CommonLib.Control
         /// <summary>
         /// The exported file on this machine.
         /// </summary>
-        public string m_strFileName2 = "";
+        public string m_strFilePath = "";
         public uint m_nFileSize;
     }
 
