@@ -355,8 +355,7 @@ namespace DllMstrClientMan
             ReqObj.m_lstData.Add(emptyData);
             RequestToSysMan(ReqObj);
 
-            MasterServer aSvrDAO = (MasterServer)ReqObj.m_lstData[0];
-            m_Master = aSvrDAO;
+            m_Master = (MasterServer)ReqObj.m_lstData[0];
            
             // Connection listener             
             // 이전에 리슨 중인 것들 모두 삭제
@@ -373,24 +372,21 @@ namespace DllMstrClientMan
             }
             else
             {
-                NetworkInfo data1 = m_Master.m_NetworkInfo;
-                m_ServerMan.AddAcceptor(new MasterAcceptor(typeof(ControlSession), PROTOCOL_TYPE.TCP, data1.m_lstNicInfo[0].m_strIPAddress, data1.m_nMasterControlPort));
+                m_ServerMan.AddAcceptor(new MasterAcceptor(typeof(ControlSession), PROTOCOL_TYPE.TCP, m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strIPAddress, m_Master.m_NetworkInfo.m_nMasterControlPort));
             }
             // SSL 인증서가 있고, SSL 사용인가? 확인.
             AddSSLAcceptor();
 
-            NetworkInfo data2 = m_Master.m_NetworkInfo;
             NVRUtil.OutputDebugString(LEVEL_TYPE.OUT_NORMAL, this, string.Format("[MstrClientMan.StartService] m_ServerMan->AddAcceptor mac[{0}] ip[{1}] port[{2}]",
-                m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strMACAddress, data2.m_lstNicInfo[0].m_strIPAddress, data2.m_nMasterControlPort));
+                m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strMACAddress, m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strIPAddress, m_Master.m_NetworkInfo.m_nMasterControlPort));
 
             // Start listen            
             m_ServerMan.Start();
 
             // start control handler
-            ControlSessionPipe handler = m_ControlSessionPipe;
-            if (handler != null)
+            if (m_ControlSessionPipe != null)
             {
-                handler.StartThread();
+                m_ControlSessionPipe.StartThread();
             }
 
             return SystemConstant.NO_ERROR;
@@ -435,10 +431,9 @@ namespace DllMstrClientMan
                 NVRUtil.OutputDebugString(LEVEL_TYPE.OUT_INFO, this, string.Format("[Stop Service - Start]"));
                 m_nStatus = SERVICE_STATUS.SST_STOP;
                 m_ServerMan.Stop();
-                ControlSessionPipe DataReply = m_ControlSessionPipe;
-                if (DataReply != null)
+                if (m_ControlSessionPipe != null)
                 {
-                    DataReply.StopThread();
+                    m_ControlSessionPipe.StopThread();
                 }
 
                 NVRUtil.OutputDebugString(LEVEL_TYPE.OUT_INFO, this, string.Format("[Stop Service - End]"));
@@ -463,7 +458,7 @@ namespace DllMstrClientMan
             if (m_Master == null)
             {
                 NVRUtil.OutputDebugString(LEVEL_TYPE.OUT_CRITICAL, this, string.Format("RestartListen() m_Master is null!! @@@@@"));
-                return 0;
+                return SystemConstant.NO_ERROR;
             }
 
             // 포트가 바꼇을 경우.
@@ -476,14 +471,13 @@ namespace DllMstrClientMan
             }
             else
             {
-                NetworkInfo data1 = m_Master.m_NetworkInfo;
-                m_ServerMan.AddAcceptor(new MasterAcceptor(typeof(ControlSession), PROTOCOL_TYPE.TCP, data1.m_lstNicInfo[0].m_strIPAddress, data1.m_nMasterControlPort));
+                m_ServerMan.AddAcceptor(new MasterAcceptor(typeof(ControlSession), PROTOCOL_TYPE.TCP, m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strIPAddress, m_Master.m_NetworkInfo.m_nMasterControlPort));
             }
 
             AddSSLAcceptor(); // SSL 인증서가 있고, SSL 사용인가? 확인.
             m_ServerMan.StartListen();
 
-            return 0;
+            return SystemConstant.NO_ERROR;
         }
 
         /// <summary>
@@ -532,17 +526,15 @@ namespace DllMstrClientMan
             // The certificate is installed even if the store update fails. InstallCertificate logs
             // errors and does not report them, so the acceptor is still added.
             InstallCertificate();
-            MasterAcceptor SSLAcceptor;         
-            SSLAcceptor = new MasterAcceptor(typeof(ControlSession), PROTOCOL_TYPE.TCPS, m_Master.m_NetworkInfo.m_SSLControlMasterPort, MSInfoManager.SSLCertPath,
+            MasterAcceptor SSLAcceptor = new MasterAcceptor(typeof(ControlSession), PROTOCOL_TYPE.TCPS, m_Master.m_NetworkInfo.m_SSLControlMasterPort, MSInfoManager.SSLCertPath,
                                              ClientInfoManager.IniReadValue(ClientInfoManager.MediaGatewaySession, "OID"));
            
             m_ServerMan.AddAcceptor(SSLAcceptor);          
             // 디버그 메시지
-            NetworkInfo data2 = m_Master.m_NetworkInfo;
             NVRUtil.OutputDebugString(LEVEL_TYPE.OUT_NORMAL, this, string.Format("[MstrClientMan::AddSSLAcceptor] m_ServerMan->AddAcceptor for SSL mac[{0}] ip[{1}] port[{2}]",
-                m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strMACAddress, data2.m_lstNicInfo[0].m_strIPAddress, data2.m_SSLControlMasterPort));
+                m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strMACAddress, m_Master.m_NetworkInfo.m_lstNicInfo[0].m_strIPAddress, m_Master.m_NetworkInfo.m_SSLControlMasterPort));
 
-            return 0;
+            return SystemConstant.NO_ERROR;
         }
 
         /// <summary>
@@ -708,7 +700,7 @@ namespace DllMstrClientMan
             m_ServerMan.Stop();
             NVRUtil.OutputDebugString(LEVEL_TYPE.OUT_INFO, this, string.Format("[Stop Connect - End]"));
 
-            return 0;
+            return SystemConstant.NO_ERROR;
         }
 
         /// <summary>
