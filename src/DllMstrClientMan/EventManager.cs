@@ -826,7 +826,7 @@ namespace DllMstrClientMan
 
             string strDebugInfo = String.Format("^^^^^ EventManager::MakeStorageBasicWXML version[{0}] model[{1}] unitCap[{2}]",
                          storage.m_strVersion, storage.m_strModel, storage.m_nUnitCap);
-            NVRUtil.OutputDebugString(5, this, strDebugInfo);            
+            NVRUtil.OutputDebugString((int)LOG_LEVEL.LOGLV_MORE_INFO, this, strDebugInfo);            
 
             MakeStorageAddrWXML(xmlhelper, storage);
             MakeStorageActivatedCameraListWXML(xmlhelper, storage);
@@ -852,15 +852,15 @@ namespace DllMstrClientMan
         private void MakeStorageActivatedCameraListWXML(XMLHelper xmlhelper, StorageServer storage)
         {
             int i = 0;
-            // Exactly 512 ACTIVATE_CAMERA nodes are always written, one per slot, so
-            // m_arrActivatedCamUID must have at least 512 elements.
+            // Exactly MAX_CAMERA_TOTAL ACTIVATE_CAMERA nodes are always written, one per slot, so
+            // m_arrActivatedCamUID must have at least that many elements.
             do 
             {
                 xmlhelper.BeginNode("ACTIVATE_CAMERA");
                 xmlhelper.SetAttribute("camera_activate", storage.m_arrActivatedCamUID[i]);
                 xmlhelper.EndNode();
                 ++i;
-             } while (i < 512);
+             } while (i < Defines.MAX_CAMERA_TOTAL);
 
         }
 
@@ -1367,7 +1367,7 @@ namespace DllMstrClientMan
             if (null == video)
             {
                 string strDebug = "!!!!! EventManager::MakeVideoInfoListWXML Video is null !!!!!";
-                NVRUtil.OutputDebugString(1, this, strDebug);
+                NVRUtil.OutputDebugString((int)LOG_LEVEL.LOGLV_ERROR, this, strDebug);
                 return;
             }
 
@@ -1420,8 +1420,8 @@ namespace DllMstrClientMan
             xmlhelper.SetAttribute("compression_count", (byte)codecInfo.m_nCompressionCount);
             xmlhelper.SetAttribute("compression_value", (byte)codecInfo.m_nCompressionValue);
 
-            long UnitCap_FrameRate_Int = (((long)unitCap) & ((long)Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.FR_INT, 16)));
-            long UnitCap_SECOND_MODEL = (((long)unitCap) & ((long)Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.SECOND_MODEL, 16)));
+            long UnitCap_FrameRate_Int = (long)unitCap & Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.FR_INT, 16);
+            long UnitCap_SECOND_MODEL = (long)unitCap & Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.SECOND_MODEL, 16);
 
             // With the FR_INT or SECOND_MODEL capability bit set, the frame rate value is sent
             // as-is. Otherwise it is a 1-based index into m_lstFrameRateInfo, resolved below. The
@@ -1440,7 +1440,7 @@ namespace DllMstrClientMan
                 {
                     string strDebug = String.Format("#1-1-Error!!!!! EventManager::MakeCodecInfoListWXML fr_count[{0}] Index[{1}] !!!!!",
                                                 codecInfo.m_lstFrameRateInfo.Count, codecInfo.m_nFrameRateValue - 1);
-                    NVRUtil.OutputDebugString(1, this, strDebug);
+                    NVRUtil.OutputDebugString((int)LOG_LEVEL.LOGLV_ERROR, this, strDebug);
                     nFrameRateValue = 0;
                 }
 
@@ -1498,8 +1498,8 @@ namespace DllMstrClientMan
             // hold at least that many entries.
             if (0 < codecInfo.m_nResolutionCount)
             {
-                long UnitCap_FrameRate_Int = (((long)unitCap) & ((long)Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.FR_INT, 16)));
-                long UnitCap_SECOND_MODEL = (((long)unitCap) & ((long)Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.SECOND_MODEL, 16)));
+                long UnitCap_FrameRate_Int = (long)unitCap & Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.FR_INT, 16);
+                long UnitCap_SECOND_MODEL = (long)unitCap & Convert.ToInt64(CommonLib.Control.CAM_UNIT_CAP.SECOND_MODEL, 16);
 
                 do
                 {
@@ -1539,7 +1539,7 @@ namespace DllMstrClientMan
                         {
                             string strDebug = String.Format("#5-1-Error!!!!! EventManager::MakeResolutionListWXML fr_count[{0}] Index[{1}] !!!!!",
                                                     codecInfo.m_lstFrameRateInfo.Count, 0);
-                            NVRUtil.OutputDebugString(1, this, strDebug);
+                            NVRUtil.OutputDebugString((int)LOG_LEVEL.LOGLV_ERROR, this, strDebug);
                             // An empty frame-rate list is logged and framerate_max falls back to
                             // 20000.
                             xmlhelper.SetAttribute("framerate_max", 20000);
