@@ -30,7 +30,7 @@ namespace DllMstrClientMan
         /// parts are written as two sums, and list-driven parts scale with their element counts.
         /// Types not listed here return 0.
         /// </summary>
-        unsafe uint GetBodyLength(Units.Unit unit, BASE_OBJ_TYPE mode, REQ_TYPE reqType, EVENT_TYPE evtType)
+        uint GetBodyLength(Units.Unit unit, BASE_OBJ_TYPE mode, REQ_TYPE reqType, EVENT_TYPE evtType)
         {
             // Stays 0 for any unit type that has no case below.
             uint nLen = 0;
@@ -80,15 +80,15 @@ namespace DllMstrClientMan
                     break;
 
                 case UNIT_TYPE.NIV_ALARM_IN:
-                    nLen = (uint)(61 + 156);				// alarm in 객체 
+                    nLen = 61 + 156;				// alarm in 객체 
                     break;
 
                 case UNIT_TYPE.NIV_ALARM_OUT:
-                    nLen = (uint)(61 + 78);					// alarm out객체
+                    nLen = 61 + 78;					// alarm out객체
                     break;
 
                 case UNIT_TYPE.NIV_RECORD:
-                    nLen = (uint)(43 + 112);				// schedule객체
+                    nLen = 43 + 112;				// schedule객체
                     // WXML_MINI leaves out the schedule lines, so the base size of 155 stays.
                     if (
                        mode == BASE_OBJ_TYPE.REQUEST &&
@@ -117,15 +117,15 @@ namespace DllMstrClientMan
                     break;
 
                 case UNIT_TYPE.NIV_IMAGE:
-                    nLen = (uint)(54);					// image객체				
+                    nLen = 54;					// image객체				
                     break;
 
                 case UNIT_TYPE.NIV_DEVICE:
-                    nLen = (uint)(54 + 101);				// device객체				
+                    nLen = 54 + 101;				// device객체				
                     break;
 
                 case UNIT_TYPE.NIV_VIDEO:
-                    nLen = (uint)(54 + 103);				// video객체				
+                    nLen = 54 + 103;				// video객체				
                     break;
 
                 case UNIT_TYPE.NIV_STORAGE_SERVER:
@@ -133,7 +133,7 @@ namespace DllMstrClientMan
                     Units.StorageServer storage = (Units.StorageServer)unit;						// storage server객체
                     // Base size when the server is not in AP mode. It is replaced below when the
                     // mode is AP.
-                    nLen = (uint)(5232 + 65);
+                    nLen = 5232 + 65;
 
                     // AP mode also carries DEVICE_SP and VENDOR nodes (see MakeStorageWXML), so
                     // those lists add to the size.
@@ -169,24 +169,24 @@ namespace DllMstrClientMan
                     break;
 
                 case UNIT_TYPE.NIV_SYSTEM_SETTING:
-                    nLen = (uint)(161);				// system setting 객체	
+                    nLen = 161;				// system setting 객체	
                     break;
 
                 case UNIT_TYPE.NIV_VIDEO_SETTING:
-                    nLen = (uint)(57);					// video setting객체	
+                    nLen = 57;					// video setting객체	
                     break;
 
                 case UNIT_TYPE.NIV_DEVICE_SP:
                 case UNIT_TYPE.NIV_VENDOR:
-                    nLen = (uint)(161);
+                    nLen = 161;
                     break;
 
                 case UNIT_TYPE.NIV_ALARM_CENTER_MONITORING:
-                    nLen = (uint)(57);
+                    nLen = 57;
                     break;
 
                 case UNIT_TYPE.NIV_EMAIL:
-                    nLen = (uint)(601 + 52);				// email 객체	
+                    nLen = 601 + 52;				// email 객체	
                     // WXML_MINI keeps the fixed email size of 653.
                     if (
                         mode == BASE_OBJ_TYPE.REQUEST &&
@@ -213,19 +213,19 @@ namespace DllMstrClientMan
 
                 case UNIT_TYPE.NIV_USER_GROUP_CAMERA:
 
-                    nLen = (uint)(3550 + 64);
+                    nLen = 3550 + 64;
                     break;
 
                 case UNIT_TYPE.NIV_ALARM_CENTER_RESPONDER:
-                    nLen = (uint)(204 + 52);	// alarm camera 객체
+                    nLen = 204 + 52;	// alarm camera 객체
                     break;
 
                 case UNIT_TYPE.NIV_PIS_CONFIG:
-                    nLen = (uint)(3035 + 62);
+                    nLen = 3035 + 62;
                     break;
 
                 case UNIT_TYPE.NIV_ARCHIVING_SCHEDULE:
-                    nLen = (uint)(98 + 68);
+                    nLen = 98 + 68;
                     if (
                      mode == BASE_OBJ_TYPE.REQUEST &&
                      reqType == REQ_TYPE.WXML_MINI
@@ -595,7 +595,6 @@ namespace DllMstrClientMan
         /// </summary>
         unsafe byte[] ConvertLoginObjToWXMLPacket(RequestObj reqObj)
         {
-            bool bDay_1 = true;
             if (
                 reqObj.m_lstData[0].GetType() == typeof(Units.ClientLoginInfo)
                 )
@@ -622,11 +621,11 @@ namespace DllMstrClientMan
                 // Reports daylight saving only when both .NET and the C runtime agree.
                 if (isTimeZone == true && *DLLMethods.__daylight() == 1)
                 {
-                    xmlHelper.SetAttribute("is_daylight", (int)1);
+                    xmlHelper.SetAttribute("is_daylight", 1);
                 }
                 else
                 {
-                    xmlHelper.SetAttribute("is_daylight", (int)0);
+                    xmlHelper.SetAttribute("is_daylight", 0);
                 }
 
                 xmlHelper.SetAttribute("max_camera_count", user.m_nMaxCamera);
@@ -747,8 +746,7 @@ namespace DllMstrClientMan
             Control.DiskInfo disk = (Control.DiskInfo)(reqObj.m_lstData[0]);
             xmlHelper = new XMLHelper("NVR");
             MakeDiskInfoWXML(xmlHelper, disk);
-            byte[] buf = xmlHelper.XmlToArray();
-            return buf;
+            return xmlHelper.XmlToArray();
         }
 
         byte[] ConvertNetworkDiskInfoToWXMLPacket(RequestObj reqObj)
@@ -764,8 +762,7 @@ namespace DllMstrClientMan
             xmlHelper.SetAttribute("windows_pw", disk.windows_pw);
             xmlHelper.SetAttribute("retry_time", disk.retry_time);
             xmlHelper.SetAttribute("retry_count", disk.retry_count);
-            byte[] buf = xmlHelper.XmlToArray();
-            return buf;
+            return xmlHelper.XmlToArray();
         }
         byte[] ConvertStorageRecordToWXMLPacket(RequestObj reqObj)
         {
@@ -782,7 +779,7 @@ namespace DllMstrClientMan
             Units.StorageServer storage = (Units.StorageServer)reqObj.m_lstData[0];
             xmlHelper = new XMLHelper("NVR");
 
-            MakeNetworkInfoWXML(xmlHelper, ((Units.Server)storage).m_NetworkInfo, (int)storage.m_nUID);
+            MakeNetworkInfoWXML(xmlHelper, storage.m_NetworkInfo, (int)storage.m_nUID);
             return xmlHelper.XmlToArray();
         }
 
@@ -792,16 +789,16 @@ namespace DllMstrClientMan
             Units.StorageServer storage = (Units.StorageServer)reqObj.m_lstData[0];
             xmlHelper = new XMLHelper("NVR");
 
-            MakeRecordInfoWXML(xmlHelper, ((Units.Server)storage).m_RecordInfo, (int)storage.m_nUID);
+            MakeRecordInfoWXML(xmlHelper, storage.m_RecordInfo, (int)storage.m_nUID);
 
-            for (int i = 0; i < ((Units.Server)storage).m_lstDiskInfo.Count; i++)
+            for (int i = 0; i < storage.m_lstDiskInfo.Count; i++)
             {
-                if (((Units.Server)storage).m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.LOCAL ||
-                    ((Units.Server)storage).m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.ISCSI)
+                if (storage.m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.LOCAL ||
+                    storage.m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.ISCSI)
                 {
-                    if (((Units.Server)storage).m_lstDiskInfo[i].m_nFormatStatus == FORMAT_STATUS.YES)
+                    if (storage.m_lstDiskInfo[i].m_nFormatStatus == FORMAT_STATUS.YES)
                     {
-                        MakeDiskInfoWXML(xmlHelper, ((Units.Server)storage).m_lstDiskInfo[i]);
+                        MakeDiskInfoWXML(xmlHelper, storage.m_lstDiskInfo[i]);
                     }
                 }
             }
@@ -813,7 +810,7 @@ namespace DllMstrClientMan
             XMLHelper xmlHelper;
             Units.StorageServer storage = (Units.StorageServer)reqObj.m_lstData[0];
             xmlHelper = new XMLHelper("NVR");
-            MakeSystemSettingInfoWXML(xmlHelper, ((Units.Server)storage).m_SystemCfg, (int)storage.m_nUID);
+            MakeSystemSettingInfoWXML(xmlHelper, storage.m_SystemCfg, (int)storage.m_nUID);
             return xmlHelper.XmlToArray();
         }
 
@@ -1052,25 +1049,25 @@ namespace DllMstrClientMan
 
             // DEVICE_SP and VENDOR nodes are written only in AP mode. GetBodyLength sizes them
             // under the same condition.
-            if (((CommonLib.Units.Server)storage).m_nServerMode == CommonLib.SERVER_MODE.AP)
+            if (storage.m_nServerMode == CommonLib.SERVER_MODE.AP)
             {
                 MakeStorageDeviceSPWXML(xmlhelper, storage);
                 MakeStorageVendorWXML(xmlhelper, storage);
             }
             MakeDiskListWXML(xmlhelper, storage);
-            MakeRecordInfoWXML(xmlhelper, ((CommonLib.Units.Server)storage).m_RecordInfo, (int)storage.m_nUID);
-            MakeNetworkInfoWXML(xmlhelper, ((CommonLib.Units.Server)storage).m_NetworkInfo, (int)storage.m_nUID);
-            MakeSystemSettingInfoWXML(xmlhelper, ((CommonLib.Units.Server)storage).m_SystemCfg, (int)storage.m_nUID);
+            MakeRecordInfoWXML(xmlhelper, storage.m_RecordInfo, (int)storage.m_nUID);
+            MakeNetworkInfoWXML(xmlhelper, storage.m_NetworkInfo, (int)storage.m_nUID);
+            MakeSystemSettingInfoWXML(xmlhelper, storage.m_SystemCfg, (int)storage.m_nUID);
             MakeNTPInfoWXML(xmlhelper, storage);
         }
 
         void MakeStorageAddrWXML(XMLHelper xmlhelper, Units.StorageServer storage)
         {
             // address list WXML
-            for (int i = 0; i < ((CommonLib.Units.Server)storage).m_lstPeerAddress.Count; i++)
+            for (int i = 0; i < storage.m_lstPeerAddress.Count; i++)
             {
                 xmlhelper.BeginNode("ADDRESS");
-                xmlhelper.SetAttribute("address", ((CommonLib.Units.Server)storage).m_lstPeerAddress[i]);
+                xmlhelper.SetAttribute("address", storage.m_lstPeerAddress[i]);
                 xmlhelper.EndNode();
             }
         }
@@ -1088,7 +1085,7 @@ namespace DllMstrClientMan
                 xmlhelper.SetAttribute("camera_activate", storage.m_arrActivatedCamUID[i]);
                 xmlhelper.EndNode();
 
-                uint uid = (uint)(storage.m_arrActivatedCamUID[i]); ;
+                uint uid = storage.m_arrActivatedCamUID[i];
 
                 // Only non-zero UIDs are logged.
                 if (uid > 0)
@@ -1103,7 +1100,7 @@ namespace DllMstrClientMan
         {
             // add DeviceSP WXML
 
-            foreach (Control.DeviceID device_id in ((CommonLib.Units.Server)storage).m_regInfo.m_lstDeviceID)
+            foreach (Control.DeviceID device_id in storage.m_regInfo.m_lstDeviceID)
             {
                 xmlhelper.BeginNode("DEVICE_SP");
                 xmlhelper.SetAttribute("type", NIW_MSG_TYPE_ID.NIW_WXML_ID_DEVICE_SP);
@@ -1119,7 +1116,7 @@ namespace DllMstrClientMan
         {
             uint nSubCounting = 0;
 
-            foreach (Control.Vendor vendor in ((CommonLib.Units.Server)storage).m_regInfo.m_lstVendor)
+            foreach (Control.Vendor vendor in storage.m_regInfo.m_lstVendor)
             {
                 xmlhelper.BeginNode("VENDOR");
                 xmlhelper.SetAttribute("type", NIW_MSG_TYPE_ID.NIW_WXML_ID_VENDOR);
@@ -1144,16 +1141,16 @@ namespace DllMstrClientMan
         void MakeDiskListWXML(XMLHelper xmlhelper, Units.StorageServer storage)
         {
             // disk list WXML
-            for (int i = 0; i < ((CommonLib.Units.Server)storage).m_lstDiskInfo.Count; i++)
+            for (int i = 0; i < storage.m_lstDiskInfo.Count; i++)
             {
                 // Only formatted LOCAL or ISCSI disks are written, so the NETWORK branch below is
                 // not reached from this loop.
-                if (((CommonLib.Units.Server)storage).m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.LOCAL ||
-                    ((CommonLib.Units.Server)storage).m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.ISCSI)
+                if (storage.m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.LOCAL ||
+                    storage.m_lstDiskInfo[i].m_nDriveType == DRIVE_TYPE.ISCSI)
                 {
-                    if (((CommonLib.Units.Server)storage).m_lstDiskInfo[i].m_nFormatStatus == FORMAT_STATUS.YES)
+                    if (storage.m_lstDiskInfo[i].m_nFormatStatus == FORMAT_STATUS.YES)
                     {
-                        Control.DiskInfo disk = ((CommonLib.Units.Server)storage).m_lstDiskInfo[i];
+                        Control.DiskInfo disk = storage.m_lstDiskInfo[i];
                         xmlhelper.BeginNode("DISK_INFO");
                         xmlhelper.SetAttribute("uid", disk.m_nStorageUID);
                         xmlhelper.SetAttribute("type", NIW_MSG_TYPE_ID.NIW_WXML_ID_DISKINFO);
@@ -1359,7 +1356,7 @@ namespace DllMstrClientMan
             xmlhelper.SetAttribute("oid", alarmOut.m_byteOID);
             xmlhelper.SetAttribute("unit_cap", (long)alarmOut.m_nUnitCap);
             xmlhelper.SetAttribute("event_status", alarmOut.m_nEventStatus);
-            xmlhelper.SetAttribute("is_activated", (bool)alarmOut.m_bActivated);
+            xmlhelper.SetAttribute("is_activated", alarmOut.m_bActivated);
             xmlhelper.SetAttribute("activation_index", alarmOut.m_nActivationIndex);
         }
 
@@ -1388,7 +1385,7 @@ namespace DllMstrClientMan
             {
                 // Codec IDs are 1-based. An out-of-range ID writes VIDEO_INFO with no CODEC_INFO
                 // child.
-                int index = (int)videoGetInfo.m_nCurrentCodecID - 1;
+                int index = videoGetInfo.m_nCurrentCodecID - 1;
                 if (index > -1 && videoGetInfo.m_lstCodecInfo.Count > index)
                 {
                     Control.CodecInfo codecInfo = videoGetInfo.m_lstCodecInfo[index];
@@ -2007,8 +2004,7 @@ namespace DllMstrClientMan
 
             // The occurrence time is the moment the message is built, not when the data was
             // sampled.
-            System.DateTime dt = System.DateTime.Now;
-            xmlHelper.SetAttribute("occurrence_time", CommonLib.Control.NVRUtil.ConvertDateTimeToTimeT(dt));
+            xmlHelper.SetAttribute("occurrence_time", CommonLib.Control.NVRUtil.ConvertDateTimeToTimeT(System.DateTime.Now));
 
             for (int i = 0; i < serverInfo.m_lstAppInfo.Count; i++)
             {
@@ -2080,7 +2076,7 @@ namespace DllMstrClientMan
         void ConvertStorageNetworkPIPE(RequestObj reqObj, ref XMLHelper xmlHelper)
         {
             Units.StorageServer storage = (Units.StorageServer)reqObj.m_lstData[0];
-            Control.NetworkInfo network = ((Units.Server)storage).m_NetworkInfo;
+            Control.NetworkInfo network = storage.m_NetworkInfo;
 
             Control.NicInfo nicInfo1;
             Control.NicInfo nicInfo2;
@@ -2126,7 +2122,7 @@ namespace DllMstrClientMan
         void ConvertNtpPIPE(RequestObj reqObj, ref XMLHelper xmlHelper)
         {
             Units.StorageServer storage = (Units.StorageServer)reqObj.m_lstData[0];
-            Control.NTPInfo ntpInfo = ((Units.Server)storage).m_NTPInfo;
+            Control.NTPInfo ntpInfo = storage.m_NTPInfo;
 
             xmlHelper.BeginNode("NTPINFO");
             xmlHelper.SetAttribute("storageserver_uid", storage.m_nUID);
@@ -2179,7 +2175,7 @@ namespace DllMstrClientMan
                 if (reqObj.m_lstData[0].GetType() == typeof(Units.StorageServer))
                 {
                     storage = (Units.StorageServer)reqObj.m_lstData[0];
-                    systemcfg = ((Units.Server)storage).m_SystemCfg;
+                    systemcfg = storage.m_SystemCfg;
                 }
                 else if (reqObj.m_lstData[0].GetType() == typeof(Control.SystemCfg))
                 {
@@ -2241,20 +2237,14 @@ namespace DllMstrClientMan
             }
         }
 
-        unsafe void OutputDebugString(int level, string debug)
+        void OutputDebugString(int level, string debug)
         {
             Control.NVRUtil.OutputDebugString(level, this, debug);
         }
 
-        unsafe string GetPassword(string password)
+        string GetPassword(string password)
         {
-            string strSource;
-            string strResult;
-
-            strSource = password;
-            strResult = MSLib.Utility.Encrypt.EncryptString(strSource);
-
-            return strResult;
+            return MSLib.Utility.Encrypt.EncryptString(password);
         }        
     }
 }
