@@ -507,7 +507,6 @@ namespace DllMstrClientMan
 
         private byte[] ConvertStorageRecordToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             // The first data item must be a StorageServer, or the cast throws.
@@ -517,14 +516,11 @@ namespace DllMstrClientMan
 
             MakeRecordInfoWXML(xmlhelper, stgRecordObj.m_RecordInfo, (int)stgRecordObj.m_nUID);
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
         private byte[] ConvertVideoInfoToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             Video video = (Video)evtObj.m_lstData[0];
@@ -533,14 +529,11 @@ namespace DllMstrClientMan
 
             MakeVideoInfoListWXML(xmlhelper, video);
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
         private byte[] ConvertDiskListToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             StorageServer stgObj = (StorageServer)evtObj.m_lstData[0];
@@ -549,14 +542,11 @@ namespace DllMstrClientMan
 
             MakeDiskListWXML(xmlhelper, stgObj);
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
         private byte[] ConvertLogToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             Log log = (Log)evtObj.m_lstData[0];
@@ -565,14 +555,11 @@ namespace DllMstrClientMan
 
             MakeLogItemWXML(xmlhelper, log);
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
         private byte[] ConvertEventTimeInfoToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             xmlhelper = new XMLHelper("EVENT");
@@ -580,14 +567,11 @@ namespace DllMstrClientMan
             xmlhelper.SetAttribute("event_datetime", NVRUtil.ConvertDateTimeToTimeT(evtObj.m_tEvent));
             xmlhelper.EndNode();
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
 		private byte[] ConvertRaidDriveGroupListToWXMLPacket(EventObj evtObj)
 		{
-			byte[] aBuffer;
 			XMLHelper xmlHelper;
 
 			RaidDriveGroupInfo RaidDriveGroup;
@@ -608,13 +592,11 @@ namespace DllMstrClientMan
 				xmlHelper.EndNode();
 			}
 
-			aBuffer = xmlHelper.XmlToArray();
-			return aBuffer;
+			return xmlHelper.XmlToArray();
 		}
 
         private byte[] ConvertDiskNameToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             // An empty data list or a null first item returns null instead of a packet.
@@ -629,14 +611,11 @@ namespace DllMstrClientMan
 
             xmlhelper.SetAttribute("name", dummyUnit.m_strName);
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
         private byte[] ConvertSystemTimeInfoToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             // An empty data list or a null first item returns null instead of a packet.
@@ -651,23 +630,18 @@ namespace DllMstrClientMan
 
             xmlhelper.SetAttribute("time", NVRUtil.ConvertDateTimeToTimeT(timeInfo.m_tDate));
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
         private byte[] ConvertRecordFailToWXMLPacket(EventObj evtObj)
         {
-            byte[] aBuffer;
             XMLHelper xmlhelper;
 
             xmlhelper = new XMLHelper("RECORD_FAIL");
 
             xmlhelper.SetAttribute("reason", evtObj.m_nParam);
 
-            aBuffer = xmlhelper.XmlToArray();
-
-            return aBuffer;
+            return xmlhelper.XmlToArray();
         }
 
         private void ConvertRootToWXML(XMLHelper xmlhelper, Unit unit)
