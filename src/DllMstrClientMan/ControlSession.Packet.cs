@@ -84,8 +84,8 @@ namespace DllMstrClientMan
         /// </summary>
         private void SetDeviceID(byte[] aPacket)
         {
-            Array.Clear(aPacket, 6, 10);
-            Array.Copy(m_aDeviceID, 0, aPacket, 6, Math.Min(10, m_aDeviceID.Length));
+            Array.Clear(aPacket, vnp_header_tag.DEVICE_ID_OFFSET, vnp_header_tag.DEVICE_ID_SIZE);
+            Array.Copy(m_aDeviceID, 0, aPacket, vnp_header_tag.DEVICE_ID_OFFSET, Math.Min(vnp_header_tag.DEVICE_ID_SIZE, m_aDeviceID.Length));
         }
 
         private void PrintDebugLogOnResponse(RequestObj reqObj)

@@ -11,6 +11,7 @@ namespace NetServerLib
 
     /// <summary>
     /// The packet header: magic "VNP1", packet type, device id and the length of what follows.
+    /// The device id is stamped into the bytes by the session that sends the packet.
     /// </summary>
     public struct vnp_header_tag
     {
@@ -20,10 +21,11 @@ namespace NetServerLib
         public const ushort TYPE_RESPONSE = 2;
         public const ushort TYPE_EVENT = 3;
         public const ushort TYPE_HEARTBEAT = 4;
+        public const int DEVICE_ID_OFFSET = 6;
+        public const int DEVICE_ID_SIZE = 10;
 
         public uint magic;
         public ushort type;
-        public byte[] device_id;
         public uint length;
 
         public byte[] ToBytes()
@@ -31,8 +33,6 @@ namespace NetServerLib
             byte[] aBuffer = new byte[SIZE];
             BitConverter.GetBytes(magic).CopyTo(aBuffer, 0);
             BitConverter.GetBytes(type).CopyTo(aBuffer, 4);
-            if (device_id != null)
-                Array.Copy(device_id, 0, aBuffer, 6, Math.Min(10, device_id.Length));
             BitConverter.GetBytes(length).CopyTo(aBuffer, 16);
             return aBuffer;
         }
@@ -42,8 +42,6 @@ namespace NetServerLib
             vnp_header_tag header = new vnp_header_tag();
             header.magic = BitConverter.ToUInt32(aBuffer, 0);
             header.type = BitConverter.ToUInt16(aBuffer, 4);
-            header.device_id = new byte[10];
-            Array.Copy(aBuffer, 6, header.device_id, 0, 10);
             header.length = BitConverter.ToUInt32(aBuffer, 16);
             return header;
         }
